@@ -11,7 +11,7 @@ namespace WindowsFormsApplication1
 {
     public class Form1 : Form
     {
-        private static String g_filelist_name = System.IO.Directory.GetCurrentDirectory() + "\\saved_file.dat";
+        private static String g_filelist_name = System.IO.Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + "saved_file.dat";
         private static String g_filelist_bak = g_filelist_name + ".bak";
         // the current selected item in tree_view.
         private System.Collections.ArrayList g_recordlist;
@@ -61,7 +61,7 @@ namespace WindowsFormsApplication1
         // return the launching dir. same as the "folder" variable in cstring
         public static String GetLaunchingDir()
         {
-            return m_LaunchingDir + "\\";
+            return m_LaunchingDir + Path.DirectorySeparatorChar;
         }
 
         public String GetExportFileName()
@@ -102,6 +102,7 @@ namespace WindowsFormsApplication1
                 if (ret == DialogResult.Cancel)
                 {
                     Application.Exit();
+                    return;
                 }
                 cp.Dispose();
             }
@@ -113,6 +114,7 @@ namespace WindowsFormsApplication1
             if (login_ret != DialogResult.OK)
             {
                 Application.Exit();
+                return;
             }
             g_login.Dispose();
 
@@ -154,7 +156,7 @@ namespace WindowsFormsApplication1
         // Quit
         private void helloToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Application.Exit();
+            this.Close();
         }
 
         // About dialog box
@@ -236,7 +238,7 @@ namespace WindowsFormsApplication1
                 }
                 else
                 {
-                    if (search_regex.IsMatch(r.GetTreeNode().ToString()))
+                    if (search_regex.IsMatch(r.GetTreeNode().Text))
                     {
                         treeView1.Nodes.Add(r.GetTreeNode());
                         g_matched_list.Add(r);
@@ -403,7 +405,7 @@ namespace WindowsFormsApplication1
                 File.Delete(g_filelist_bak);
             }
 
-            FileStream fs = File.Open(g_filelist_name, FileMode.Open);
+            FileStream fs = File.Open(g_filelist_name, FileMode.OpenOrCreate);
             BinaryReader br = new BinaryReader(fs);
 
             AbFileRecord r;
@@ -492,7 +494,7 @@ namespace WindowsFormsApplication1
                 return;
             }
 
-            g_save_filename = GetLaunchingDir() + "\\temp\\" + ((AbFileRecord)g_matched_list[g_current_index]).GetFileName().Replace("\0", "").Trim();
+            g_save_filename = GetLaunchingDir() + "temp" + Path.DirectorySeparatorChar + ((AbFileRecord)g_matched_list[g_current_index]).GetFileName().Replace("\0", "").Trim();
 
             DialogResult ret;
             ProgressForm ep = new ProgressForm(this);
@@ -510,7 +512,7 @@ namespace WindowsFormsApplication1
             {
                 System.Diagnostics.Process p = new Process();
                 p.StartInfo.Arguments = "\"" + g_save_filename + "\"";
-                p.StartInfo.FileName = "\"" + GetLaunchingDir() + "\\mplayerc.exe\"";
+                p.StartInfo.FileName = GetLaunchingDir() + "mplayerc.exe";
                 p.Start();
                 this.Hide();
                 p.WaitForExit();
@@ -641,7 +643,7 @@ namespace WindowsFormsApplication1
                     int i;
                     for (i = 0; i < g_recordlist.Count; i++)
                     {
-                        g_save_filename = fbd.SelectedPath + "\\" + ((AbFileRecord)g_recordlist[i]).GetFileName().Replace("\0", "").Trim();
+                        g_save_filename = fbd.SelectedPath + Path.DirectorySeparatorChar + ((AbFileRecord)g_recordlist[i]).GetFileName().Replace("\0", "").Trim();
                         // prevent from override.
                         if (System.IO.File.Exists(g_save_filename))
                         {
