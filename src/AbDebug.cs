@@ -8,16 +8,12 @@ namespace WindowsFormsApplication1
     {
         public static bool EnableDebug = false;
         private static String m_LogName = "debug.log";
-        private static Object m_Lock = new Object();
 
         public static void Print(String msg)
         {
             if (EnableDebug == true)
             {
-                lock (m_Lock)
-                {
-                    File.AppendAllText(Form1.GetLaunchingDir() + m_LogName, DateTime.Now.ToString("s") + " " + msg + Environment.NewLine);
-                }
+                File.AppendAllText(Form1.GetLaunchingDir() + m_LogName, DateTime.Now.ToString("s") + " " + msg + Environment.NewLine);
             }
         }
     }
