@@ -16,10 +16,10 @@ namespace Security.Tests
             Ui.Clean();
         }
 
-        // a first start that sets the password "pw" and logs in with it.
+        // a first start that sets the password "secret" and logs in with it.
         private static Ui FirstStart()
         {
-            return new Ui().Message("Key generated!!").Passwords("", "pw", "pw").Login("pw");
+            return new Ui().Message("Key generated!!").Passwords("", "secret", "secret").Login("secret");
         }
 
         private static Form1 Start()
@@ -45,8 +45,8 @@ namespace Security.Tests
                 form.Close();
             });
             Assert.Equal(32, new FileInfo("key.dat").Length);
-            Assert.DoesNotContain("pw", File.ReadAllText("password.dat"));
-            new Ui().Login("pw").Run(() => Assert.True(Start().Visible));
+            Assert.DoesNotContain("secret", File.ReadAllText("password.dat"));
+            new Ui().Login("secret").Run(() => Assert.True(Start().Visible));
         }
 
         [Fact]
@@ -54,7 +54,7 @@ namespace Security.Tests
         {
             new Ui().Message("Key generated!!").Passwords("", "", "", "Cancel").Run(() => Assert.False(Start().Visible));
             Assert.False(File.Exists("password.dat"));
-            new Ui().Passwords("", "pw", "pw").On<Login>(f => Ui.Press(f, "Cancel")).Run(() => Assert.False(Start().Visible));
+            new Ui().Passwords("", "secret", "secret").On<Login>(f => Ui.Press(f, "Cancel")).Run(() => Assert.False(Start().Visible));
             Assert.False(File.Exists("saved_file.dat"));
         }
 
@@ -62,7 +62,7 @@ namespace Security.Tests
         public void LoginRefusesWrongAndEmptyPasswords()
         {
             FirstStart().Run(() => Start().Close());
-            new Ui().Login("PW").Message("Wrong password!").Login("").Message("Wrong password!").Login("pw")
+            new Ui().Login("SECRET").Message("Wrong password!").Login("").Message("Wrong password!").Login("secret")
                 .Run(() => Assert.True(Start().Visible));
         }
 
@@ -71,11 +71,11 @@ namespace Security.Tests
         {
             FirstStart()
                 .Passwords("nope", "new", "new").Message("old password is wrong")
-                .Passwords("pw", "new", "neW").Message("are not the same")
-                .Passwords("pw", "", "").Message("can not be empty")
-                .Passwords("pw", "new", "new")
+                .Passwords("secret", "new", "neW").Message("are not the same")
+                .Passwords("secret", "", "").Message("can not be empty")
+                .Passwords("secret", "new", "new")
                 .Run(() => Ui.Menu(Start(), "changePasswordToolStripMenuItem"));
-            new Ui().Login("pw").Message("Wrong password!").Login("new").Run(() => Assert.True(Start().Visible));
+            new Ui().Login("secret").Message("Wrong password!").Login("new").Run(() => Assert.True(Start().Visible));
         }
 
         [Fact]
@@ -95,7 +95,7 @@ namespace Security.Tests
             {
                 Assert.DoesNotContain(BitConverter.ToString(plain, i, 16), data);
             }
-            new Ui().Login("pw").Run(() => Assert.Equal(new[] { "big.bin" }, Ui.Listed(Start())));
+            new Ui().Login("secret").Run(() => Assert.Equal(new[] { "big.bin" }, Ui.Listed(Start())));
         }
 
         [Fact]
@@ -149,7 +149,7 @@ namespace Security.Tests
             String big = Ui.MakeFile("big.bin", 3 * AbBlockMap.BlockSize + 100);
             String small = Ui.MakeFile("small.bin", 1000);
             FirstStart().Message(Reminder).Run(() => Ui.Drop(Start(), big, small));
-            new Ui().Login("pw").Message(Reminder).Choose(Path.GetFullPath("big.out")).Message(Reminder).Choose(Path.GetFullPath("small.out")).Run(() =>
+            new Ui().Login("secret").Message(Reminder).Choose(Path.GetFullPath("big.out")).Message(Reminder).Choose(Path.GetFullPath("small.out")).Run(() =>
             {
                 Form1 form = Start();
                 Ui.Select(form, "big.bin");
@@ -261,7 +261,7 @@ namespace Security.Tests
                 Ui.Menu(form, "helloToolStripMenuItem");
                 Assert.False(form.Visible);
             });
-            new Ui().Login("pw").Run(() => Assert.Equal(new[] { "a.bin" }, Ui.Listed(Start())));
+            new Ui().Login("secret").Run(() => Assert.Equal(new[] { "a.bin" }, Ui.Listed(Start())));
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace Security.Tests
         public static readonly String Dir = Path.Combine(Path.GetTempPath(), "security-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
         private Queue<Tuple<Func<Form, bool>, Action<Form>>> m_Answers = new Queue<Tuple<Func<Form, bool>, Action<Form>>>();
         private Exception m_Error;
+        private Form m_Answered;
         private static Ui s_Current = new Ui();
         private static Control s_Invoker;
         private static BlockingCollection<Action> s_Work = new BlockingCollection<Action>();
@@ -213,6 +214,11 @@ namespace Security.Tests
         private void Answer()
         {
             Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+            if (top != null && top == m_Answered)
+            {
+                // its button is still to be clicked.
+                return;
+            }
             bool expected = top != null && m_Answers.Count > 0 && m_Answers.Peek().Item1(top);
             if (top != null && (m_Error != null || (expected == false && top.GetType().Name == "MessageBoxForm")))
             {
@@ -224,6 +230,7 @@ namespace Security.Tests
                 try
                 {
                     m_Answers.Dequeue().Item2(top);
+                    m_Answered = top;
                 }
                 catch (Exception e)
                 {
