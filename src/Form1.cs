@@ -229,6 +229,7 @@ namespace WindowsFormsApplication1
             treeView1.BeginUpdate();
             treeView1.Nodes.Clear();
             g_matched_list.Clear();
+            g_current_index = -1;
             foreach (AbFileRecord r in g_recordlist)
             {
                 if (match_name == false)
@@ -364,7 +365,7 @@ namespace WindowsFormsApplication1
             if (g_recordlist == null)
             {
                 AbDebug.Print("in g_recordlist == null");
-                fs.Close();return;
+                fs.Close(); File.Delete(g_filelist_bak); return;
             }
 
             foreach (AbFileRecord record in g_recordlist)

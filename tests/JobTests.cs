@@ -56,6 +56,10 @@ namespace Security.Tests
             Assert.False(File.Exists("password.dat"));
             new Ui().Passwords("", "secret", "secret").On<Login>(f => Ui.Press(f, "Cancel")).Run(() => Assert.False(Start().Visible));
             Assert.False(File.Exists("saved_file.dat"));
+            new Ui().Login("secret").Message(Reminder).Run(() => Ui.Drop(Start(), Ui.MakeFile("a.bin", 10)));
+            // Windows raises FormClosed for a login cancelled at start; that save must keep the list.
+            new Ui().On<Login>(f => Ui.Press(f, "Cancel")).Run(() => Start().serialize_file_list());
+            new Ui().Login("secret").Run(() => Assert.Equal(new[] { "a.bin" }, Ui.Listed(Start())));
         }
 
         [Fact]
@@ -129,7 +133,7 @@ namespace Security.Tests
         [Fact]
         public void SearchFiltersTheListIgnoringCase()
         {
-            FirstStart().Message(Reminder).Run(() =>
+            FirstStart().Message(Reminder).Message(Reminder).Run(() =>
             {
                 Form1 form = Start();
                 Ui.Drop(form, Ui.MakeFile("Big.bin", 10), Ui.MakeFile("small.bin", 10));
@@ -138,6 +142,7 @@ namespace Security.Tests
                 Assert.Equal(new[] { "Big.bin" }, Ui.Listed(form));
                 search.Text = "node";
                 Assert.Empty(Ui.Listed(form));
+                Ui.Menu(form, "exportFileToolStripMenuItem");
                 search.Text = "";
                 Assert.Equal(2, Ui.Listed(form).Count);
             });
@@ -228,6 +233,7 @@ namespace Security.Tests
                 Ui.Menu(form, "deleteToolStripMenuItem");
                 Assert.Empty(Ui.Listed(form));
                 Assert.Empty(Data());
+                Ui.Raise(form, "OnDoubleClick", EventArgs.Empty);
             });
         }
 
