@@ -38,7 +38,7 @@ namespace WindowsFormsApplication1
         private ToolStripMenuItem fileToolStripMenuItem;
         private ToolStripMenuItem editToolStripMenuItem;
         private ToolStripMenuItem helpToolStripMenuItem;
-        private ToolStripMenuItem helloToolStripMenuItem;
+        private ToolStripMenuItem quitToolStripMenuItem;
         private ToolStripMenuItem deleteToolStripMenuItem;
         private ToolStripMenuItem aboutToolStripMenuItem;
         private ToolStripMenuItem addNewFileToolStripMenuItem;
@@ -50,7 +50,7 @@ namespace WindowsFormsApplication1
         private TreeView treeView1;
         private ToolStripMenuItem enterRegistrationInfoToolStripMenuItem;
         private ToolStripMenuItem exportAllFilesToADirectoryToolStripMenuItem;
-        private ToolStripMenuItem wARNIDeleteAllToolStripMenuItem;
+        private ToolStripMenuItem deleteAllToolStripMenuItem;
         private ToolStripMenuItem someFilesCantPlayToolStripMenuItem;
 
         public Form1()
@@ -154,7 +154,7 @@ namespace WindowsFormsApplication1
         }
 
         // Quit
-        private void helloToolStripMenuItem_Click(object sender, EventArgs e)
+        private void quitToolStripMenuItem_Click(object sender, EventArgs e)
         {
             this.Close();
         }
@@ -312,7 +312,7 @@ namespace WindowsFormsApplication1
             return true;
         }
 
-        private void textBox1_TextChanged(object sender, EventArgs e)
+        private void search_box_TextChanged(object sender, EventArgs e)
         {
             refresh_treeview();
         }
@@ -672,7 +672,7 @@ namespace WindowsFormsApplication1
             }
         }
 
-        private void wARNIDeleteAllToolStripMenuItem_Click(object sender, EventArgs e)
+        private void deleteAllToolStripMenuItem_Click(object sender, EventArgs e)
         {
             DialogResult ret = MessageBox.Show("Are you sure you want to delete all the encrypted files?",
                 "Confirm delete",MessageBoxButtons.YesNo, MessageBoxIcon.Warning,MessageBoxDefaultButton.Button2);
@@ -723,14 +723,14 @@ namespace WindowsFormsApplication1
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
             this.menuStrip1 = new MenuStrip();
             this.fileToolStripMenuItem = new ToolStripMenuItem();
-            this.helloToolStripMenuItem = new ToolStripMenuItem();
+            this.quitToolStripMenuItem = new ToolStripMenuItem();
             this.editToolStripMenuItem = new ToolStripMenuItem();
             this.deleteToolStripMenuItem = new ToolStripMenuItem();
             this.addNewFileToolStripMenuItem = new ToolStripMenuItem();
             this.exportFileToolStripMenuItem = new ToolStripMenuItem();
             this.changePasswordToolStripMenuItem = new ToolStripMenuItem();
             this.exportAllFilesToADirectoryToolStripMenuItem = new ToolStripMenuItem();
-            this.wARNIDeleteAllToolStripMenuItem = new ToolStripMenuItem();
+            this.deleteAllToolStripMenuItem = new ToolStripMenuItem();
             this.helpToolStripMenuItem = new ToolStripMenuItem();
             this.aboutToolStripMenuItem = new ToolStripMenuItem();
             this.enableDebugToolStripMenuItem = new ToolStripMenuItem();
@@ -757,17 +757,17 @@ namespace WindowsFormsApplication1
             // fileToolStripMenuItem
             // 
             this.fileToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
-                this.helloToolStripMenuItem});
+                this.quitToolStripMenuItem});
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
             this.fileToolStripMenuItem.Size = new System.Drawing.Size(37, 20);
             this.fileToolStripMenuItem.Text = "&File";
             // 
-            // helloToolStripMenuItem
+            // quitToolStripMenuItem
             // 
-            this.helloToolStripMenuItem.Name = "helloToolStripMenuItem";
-            this.helloToolStripMenuItem.Size = new System.Drawing.Size(97, 22);
-            this.helloToolStripMenuItem.Text = "Quit";
-            this.helloToolStripMenuItem.Click += new EventHandler(this.helloToolStripMenuItem_Click);
+            this.quitToolStripMenuItem.Name = "quitToolStripMenuItem";
+            this.quitToolStripMenuItem.Size = new System.Drawing.Size(97, 22);
+            this.quitToolStripMenuItem.Text = "Quit";
+            this.quitToolStripMenuItem.Click += new EventHandler(this.quitToolStripMenuItem_Click);
             // 
             // editToolStripMenuItem
             // 
@@ -777,7 +777,7 @@ namespace WindowsFormsApplication1
                 this.exportFileToolStripMenuItem,
                 this.changePasswordToolStripMenuItem,
                 this.exportAllFilesToADirectoryToolStripMenuItem,
-                this.wARNIDeleteAllToolStripMenuItem});
+                this.deleteAllToolStripMenuItem});
             this.editToolStripMenuItem.Name = "editToolStripMenuItem";
             this.editToolStripMenuItem.Size = new System.Drawing.Size(39, 20);
             this.editToolStripMenuItem.Text = "&Edit";
@@ -818,12 +818,12 @@ namespace WindowsFormsApplication1
             this.exportAllFilesToADirectoryToolStripMenuItem.Text = "Export all files to a directory";
             this.exportAllFilesToADirectoryToolStripMenuItem.Click += new EventHandler(this.exportAllFilesToADirectoryToolStripMenuItem_Click);
             // 
-            // wARNIDeleteAllToolStripMenuItem
+            // deleteAllToolStripMenuItem
             // 
-            this.wARNIDeleteAllToolStripMenuItem.Name = "wARNIDeleteAllToolStripMenuItem";
-            this.wARNIDeleteAllToolStripMenuItem.Size = new System.Drawing.Size(219, 22);
-            this.wARNIDeleteAllToolStripMenuItem.Text = "[WARNING!!] Delete All";
-            this.wARNIDeleteAllToolStripMenuItem.Click += new EventHandler(this.wARNIDeleteAllToolStripMenuItem_Click);
+            this.deleteAllToolStripMenuItem.Name = "deleteAllToolStripMenuItem";
+            this.deleteAllToolStripMenuItem.Size = new System.Drawing.Size(219, 22);
+            this.deleteAllToolStripMenuItem.Text = "[WARNING!!] Delete All";
+            this.deleteAllToolStripMenuItem.Click += new EventHandler(this.deleteAllToolStripMenuItem_Click);
             // 
             // helpToolStripMenuItem
             // 
@@ -875,7 +875,7 @@ namespace WindowsFormsApplication1
             this.search_box.Name = "search_box";
             this.search_box.Size = new System.Drawing.Size(340, 20);
             this.search_box.TabIndex = 4;
-            this.search_box.TextChanged += new EventHandler(this.textBox1_TextChanged);
+            this.search_box.TextChanged += new EventHandler(this.search_box_TextChanged);
             // 
             // treeView1
             // 

@@ -246,11 +246,11 @@ namespace Security.Tests
             {
                 Form1 form = Start();
                 Ui.Drop(form, Ui.MakeFile("a.bin", 10), Ui.MakeFile("b.bin", 10));
-                Ui.Menu(form, "wARNIDeleteAllToolStripMenuItem");
-                Ui.Menu(form, "wARNIDeleteAllToolStripMenuItem");
+                Ui.Menu(form, "deleteAllToolStripMenuItem");
+                Ui.Menu(form, "deleteAllToolStripMenuItem");
                 Assert.Equal(2, Ui.Listed(form).Count);
                 Assert.NotEmpty(Data());
-                Ui.Menu(form, "wARNIDeleteAllToolStripMenuItem");
+                Ui.Menu(form, "deleteAllToolStripMenuItem");
                 Assert.Empty(Ui.Listed(form));
                 Assert.Empty(Data());
             });
@@ -264,7 +264,7 @@ namespace Security.Tests
                 Form1 form = Start();
                 Ui.Drop(form, Ui.MakeFile("a.bin", 10));
                 File.Delete("saved_file.dat");
-                Ui.Menu(form, "helloToolStripMenuItem");
+                Ui.Menu(form, "quitToolStripMenuItem");
                 Assert.False(form.Visible);
             });
             new Ui().Login("secret").Run(() => Assert.Equal(new[] { "a.bin" }, Ui.Listed(Start())));
