@@ -109,14 +109,14 @@ namespace WindowsFormsApplication1
 
 
             // let's login first.
-            Login g_login = new Login();
-            DialogResult login_ret = g_login.ShowDialog();
+            Login login = new Login();
+            DialogResult login_ret = login.ShowDialog();
             if (login_ret != DialogResult.OK)
             {
                 Application.Exit();
                 return;
             }
-            g_login.Dispose();
+            login.Dispose();
 
 
             g_recordlist = new System.Collections.ArrayList();
@@ -475,11 +475,11 @@ namespace WindowsFormsApplication1
                 return;
             }
 
-            ProgressForm g_ep = new ProgressForm(this);
-            g_ep.Text = "Exporting file: " + filename;
-            g_ep.StartExport((AbFileRecord)g_matched_list[g_current_index]);
-            ret = g_ep.ShowDialog();
-            g_ep.Dispose();
+            ProgressForm ep = new ProgressForm(this);
+            ep.Text = "Exporting file: " + filename;
+            ep.StartExport((AbFileRecord)g_matched_list[g_current_index]);
+            ret = ep.ShowDialog();
+            ep.Dispose();
         }
 
         private void generateKeyPairToolStripMenuItem_Click(object sender, EventArgs e)
@@ -547,9 +547,9 @@ namespace WindowsFormsApplication1
 
         private void changePasswordToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ChangePassword g_cp = new ChangePassword();
-            g_cp.ShowDialog();
-            g_cp.Dispose();
+            ChangePassword cp = new ChangePassword();
+            cp.ShowDialog();
+            cp.Dispose();
         }
 
         private void Form1_FormClosed(object sender, FormClosedEventArgs e)
@@ -651,11 +651,11 @@ namespace WindowsFormsApplication1
                             g_save_filename = g_save_filename + "_1";
                         }
 
-                        ProgressForm g_ep = new ProgressForm(this);
-                        g_ep.Text = "Exporting file: " + g_save_filename;
-                        g_ep.StartExport((AbFileRecord)g_recordlist[i]);
-                        ret = g_ep.ShowDialog();
-                        g_ep.Dispose();
+                        ProgressForm ep = new ProgressForm(this);
+                        ep.Text = "Exporting file: " + g_save_filename;
+                        ep.StartExport((AbFileRecord)g_recordlist[i]);
+                        ret = ep.ShowDialog();
+                        ep.Dispose();
 
                         if (ret == DialogResult.Cancel)
                         {
