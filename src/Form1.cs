@@ -345,12 +345,6 @@ namespace WindowsFormsApplication1
         private void display_file_summary()
         {
             AbDebug.Print("display_file_summary g_current_index = " + g_current_index + " and the count is " + g_matched_list.Count);
-            if (g_current_index != -1)
-            {
-                int current_index = g_current_index;
-                int count = g_matched_list.Count;
-            }
-
         }
 
         // serialize whole list into "saved_file.dat"
@@ -868,9 +862,7 @@ namespace WindowsFormsApplication1
             // 
             // search_box
             // 
-            this.search_box.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Bottom)
-                | AnchorStyles.Left)
-                | AnchorStyles.Right)));
+            this.search_box.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.search_box.Location = new System.Drawing.Point(96, 24);
             this.search_box.Name = "search_box";
             this.search_box.Size = new System.Drawing.Size(340, 20);
@@ -880,9 +872,7 @@ namespace WindowsFormsApplication1
             // treeView1
             // 
             this.treeView1.AllowDrop = true;
-            this.treeView1.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Bottom)
-                | AnchorStyles.Left)
-                | AnchorStyles.Right)));
+            this.treeView1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.treeView1.Location = new System.Drawing.Point(0, 47);
             this.treeView1.Name = "treeView1";
             this.treeView1.Size = new System.Drawing.Size(436, 467);
