@@ -350,17 +350,17 @@ namespace WindowsFormsApplication1
         // serialize whole list into "saved_file.dat"
         public void serialize_file_list()
         {
+            if (g_recordlist == null)
+            {
+                AbDebug.Print("in g_recordlist == null");
+                return;
+            }
+
             FileStream fs = File.Open(g_filelist_bak, FileMode.Create);
             BinaryWriter bw = new BinaryWriter(fs);
             byte[] temp_filename;
             byte[] temp_filelen = new byte[m_FileLenLen];
             byte[] temp_fileblock = new byte[m_FileFirstBlockLen];
-
-            if (g_recordlist == null)
-            {
-                AbDebug.Print("in g_recordlist == null");
-                fs.Close(); File.Delete(g_filelist_bak); return;
-            }
 
             foreach (AbFileRecord record in g_recordlist)
             {
